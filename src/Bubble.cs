@@ -76,7 +76,7 @@ public class Bubble : MonoBehaviour
     /// <summary>
     /// A null sprite keeps the sprite already assigned. A negative type hides the bubble.
     /// </summary>
-    public void SetBubbleType(int type, Sprite bubbleSprite)
+    public void SetBubbleType(int type, Sprite bubbleSprite = null)
     {
         BubbleType = type;
 

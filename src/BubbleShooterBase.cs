@@ -1158,7 +1158,7 @@ public class BubbleShooterBase : MonoBehaviour
             bool res = until();
             return res;
         };
-        objectShaker.Shake(bubblesHolder.transform, wrapper, 0.03f);
+        objectShaker.Shake(bubblesHolder.transform, wrapper, 0.03f, 2, null);
     }
 
     /// <summary>

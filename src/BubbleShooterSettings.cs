@@ -10,12 +10,14 @@ public class BubbleShooterSettings : ScriptableObject
     [Header("Survival Mode Settings")]
     [Tooltip("After how many moves should new bubbles be added at top?")]
     public int addBubblesAfter;
+    public int AddBubblesAfter { get { return addBubblesAfter; } }
 
     //puzzle mode
     [Space]
     [Header("Puzzle Mode Settings")]
     [Tooltip("After how many moves should the bubbles be shifted down?")]
     public int shiftBubblesAfter;
+    public int ShiftBubblesAfter { get { return shiftBubblesAfter; } }
 
     //Ads
     [Space]

@@ -168,7 +168,14 @@ public class GameData : MonoBehaviour
 	}
 
 	public void SaveOpendedLevel(int level){
+		// Only the "in" fields are written, so they take what the file holds besides the level.
+		LoadScore ();
+		bestScoreIn = bestScore;
+		currentScoreIn = currentScore;
+		flagIn = flag;
+		bubbleTypeIn = bubbleType;
 		openedLevel = level;
+		openedLevelIn = level;
 
 		SaveGameData (PrepareGameData ());
 	}

@@ -37,6 +37,7 @@ public class SettingsUI : MonoBehaviour
 		// Cached in Awake so ShowSettings works even if called before Start; needs an Animator on
 		// this object.
 		anim = GetComponent<Animator>();
+		ui.SetActive(false);
 	}
 
 	private void Start()
@@ -93,6 +94,7 @@ public class SettingsUI : MonoBehaviour
 
 	public void ShowSettings()
 	{
+		ui.SetActive(true);
 		// Animator.Play takes a state name, so each clip needs an Animator state of the same name;
 		// renaming only the clip breaks this.
 		anim.Play(showClip.name);
@@ -105,6 +107,7 @@ public class SettingsUI : MonoBehaviour
 
 	public void HideAnim_OnEnded()
 	{
+		ui.SetActive(false);
 	}
 
 	public void PlaySwooshSound()

@@ -1,0 +1,41 @@
+using System;
+using UnityEngine;
+
+/// <summary>
+/// Hands a message to the phone's share sheet through a share: URL that the OS opens.
+/// </summary>
+public class ShareManager : MonoBehaviour
+{
+    public static ShareManager Instance { get; private set; }
+
+    private void Awake()
+    {
+        // The first instance survives scene loads; a later copy removes itself.
+        if (Instance != null)
+        {
+            Destroy(gameObject);
+            return;
+        }
+        Instance = this;
+        DontDestroyOnLoad(gameObject);
+    }
+
+    /// <summary>
+    /// Subject and url go into the URL only when not empty; the chooser title only when the
+    /// chooser is asked for.
+    /// </summary>
+    public void Share(string text, bool showChooser, string subject, string url, string chooserTitle)
+    {
+        string shareUrl = "share:?text=" + Uri.EscapeDataString(text) + Parameter("subject", subject) + Parameter("url", url);
+        if (showChooser)
+        {
+            shareUrl += Parameter("chooser", chooserTitle);
+        }
+        Application.OpenURL(shareUrl);
+    }
+
+    private static string Parameter(string name, string value)
+    {
+        return string.IsNullOrEmpty(value) ? string.Empty : "&" + name + "=" + Uri.EscapeDataString(value);
+    }
+}
