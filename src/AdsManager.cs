@@ -4,24 +4,10 @@ using UnityEngine;
 /// <summary>
 /// Shows interstitial ads with the ids for the running platform from the settings asset.
 /// </summary>
-public class AdsManager : MonoBehaviour
+public class AdsManager : Singleton<AdsManager>
 {
-    public static AdsManager Instance { get; private set; }
-
     [SerializeField]
     private BubbleShooterSettings settings;
-
-    private void Awake()
-    {
-        // The first instance survives scene loads; a later copy removes itself.
-        if (Instance != null)
-        {
-            Destroy(gameObject);
-            return;
-        }
-        Instance = this;
-        DontDestroyOnLoad(gameObject);
-    }
 
     public void ShowInterstitial()
     {

@@ -4,13 +4,11 @@ using UnityEngine;
 /// Plays the background music and the sound effects. Prefs is read at each play and toggle, since
 /// Loader may create it after this manager.
 /// </summary>
-public class AudioManager : MonoBehaviour
+public class AudioManager : Singleton<AudioManager>
 {
     public enum BGMusicType { MENU }
 
     #region Public, Private & SerializeField Variables
-
-    public static AudioManager Instance { get; private set; }
 
     [SerializeField]
     private AudioSource musicSource;
@@ -28,18 +26,6 @@ public class AudioManager : MonoBehaviour
     #endregion
 
     #region Private Methods
-
-    private void Awake()
-    {
-        // The first instance survives scene loads; a later copy removes itself.
-        if (Instance != null)
-        {
-            Destroy(gameObject);
-            return;
-        }
-        Instance = this;
-        DontDestroyOnLoad(gameObject);
-    }
 
     private void PlaySound(AudioClip clip)
     {

@@ -3,10 +3,8 @@ using UnityEngine;
 /// <summary>
 /// Gives the game modes their settings; both modes read the one settings asset.
 /// </summary>
-public class BubbleShooterSettingsManager : MonoBehaviour
+public class BubbleShooterSettingsManager : Singleton<BubbleShooterSettingsManager>
 {
-    public static BubbleShooterSettingsManager Instance { get; private set; }
-
     [SerializeField]
     private BubbleShooterSettings settings;
 
@@ -20,15 +18,4 @@ public class BubbleShooterSettingsManager : MonoBehaviour
         get { return settings; }
     }
 
-    private void Awake()
-    {
-        // The first instance survives scene loads; a later copy removes itself.
-        if (Instance != null)
-        {
-            Destroy(gameObject);
-            return;
-        }
-        Instance = this;
-        DontDestroyOnLoad(gameObject);
-    }
 }

@@ -6,7 +6,7 @@ using UnityEngine.SceneManagement;
 /// Moves between scenes and holds the puzzle levels. Levels count from 1: level n is levels[n - 1],
 /// one pixel a bubble, the top pixel row being row 0.
 /// </summary>
-public class LevelLoader : MonoBehaviour
+public class LevelLoader : Singleton<LevelLoader>
 {
     #region Constants
 
@@ -18,8 +18,6 @@ public class LevelLoader : MonoBehaviour
     #endregion
 
     #region Public, Private & SerializeField Variables
-
-    public static LevelLoader Instance { get; private set; }
 
     public int levelToStart;
 
@@ -36,18 +34,6 @@ public class LevelLoader : MonoBehaviour
     #endregion
 
     #region Private Methods
-
-    private void Awake()
-    {
-        // The first instance survives scene loads; a later copy removes itself.
-        if (Instance != null)
-        {
-            Destroy(gameObject);
-            return;
-        }
-        Instance = this;
-        DontDestroyOnLoad(gameObject);
-    }
 
     /// <summary>
     /// A pixel outside the texture or of a colour with no mapping is an empty cell (-1).

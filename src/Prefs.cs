@@ -4,15 +4,13 @@ using UnityEngine;
 /// Settings and the survival best score, kept in PlayerPrefs. Sound and music are on and the best
 /// score is 0 until first set.
 /// </summary>
-public class Prefs : MonoBehaviour
+public class Prefs : Singleton<Prefs>
 {
     #region Public & Private Variables
 
     private const string SoundKey = "sound";
     private const string MusicKey = "music";
     private const string BestScoreKey = "best_score";
-
-    public static Prefs Instance { get; private set; }
 
     public bool IsSoundOn
     {
@@ -35,18 +33,6 @@ public class Prefs : MonoBehaviour
     #endregion
 
     #region Private Methods
-
-    private void Awake()
-    {
-        // The first instance survives scene loads; a later copy removes itself.
-        if (Instance != null)
-        {
-            Destroy(gameObject);
-            return;
-        }
-        Instance = this;
-        DontDestroyOnLoad(gameObject);
-    }
 
     private static int GetInt(string key, int defaultValue)
     {

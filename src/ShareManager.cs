@@ -4,22 +4,8 @@ using UnityEngine;
 /// <summary>
 /// Hands a message to the phone's share sheet through a share: URL that the OS opens.
 /// </summary>
-public class ShareManager : MonoBehaviour
+public class ShareManager : Singleton<ShareManager>
 {
-    public static ShareManager Instance { get; private set; }
-
-    private void Awake()
-    {
-        // The first instance survives scene loads; a later copy removes itself.
-        if (Instance != null)
-        {
-            Destroy(gameObject);
-            return;
-        }
-        Instance = this;
-        DontDestroyOnLoad(gameObject);
-    }
-
     /// <summary>
     /// Subject and url go into the URL only when not empty; the chooser title only when the
     /// chooser is asked for.

@@ -23,7 +23,7 @@ namespace UnityEngine
 
         public static void OpenURL(string url)
         {
-            Console.WriteLine("url: " + url);
+            Debug.Log("the OS opens " + url);
             EngineHost.OpenedUrls.Add(url);
         }
     }
