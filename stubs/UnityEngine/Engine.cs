@@ -16,7 +16,6 @@ namespace UnityEngine
         public static float timeScale = 1f;
         public static float deltaTime => frame * timeScale;
         public static float time { get; internal set; }
-        public static float unscaledTime { get; internal set; }
     }
 
     internal static class Engine
@@ -257,7 +256,6 @@ namespace UnityEngine
         {
             frameCount++;
             Time.time += Time.deltaTime;
-            Time.unscaledTime += Time.frame;
             while (fixedTime + 0.02f <= Time.time)
             {
                 fixedTime += 0.02f;
