@@ -1031,6 +1031,7 @@ public class SBubbleShooterBase : MonoBehaviour
             GameData.instance.bubbleTypeIn = string.Empty;
             GameData.instance.openedLevelIn = GameData.instance.openedLevel;
             GameData.instance.SaveScore();
+            best = val;
         }
         else {
             GameData.instance.bestScoreIn = GameData.instance.bestScore;
