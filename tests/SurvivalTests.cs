@@ -237,7 +237,7 @@ public class SurvivalTests
         // Up, grazing the bubble of row 12 (line 13): stops under it, with no glance off it.
         b = Dots(Aim(0.48, 3));
         Assert.Equal(14, Top(b));
-        Assert.Single(b[14].Where(c => c == '.'));
+        Assert.Single(b[14], c => c == '.');
         // Up right, clear of bubbles: ends at its top under the top boundary (line 0); the last
         // dot may fall a step short.
         b = Dots(Aim(2, 3));
