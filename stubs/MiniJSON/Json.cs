@@ -1,6 +1,6 @@
 // Stand-in for MiniJSON, the small JSON reader and writer the scripts use: Serialize and Deserialize,
-// handed on to System.Text.Json. Objects read back as Dictionary<string, object>, arrays as
-// List<object>, numbers as long or double.
+// handed on to System.Text.Json. Objects read back as Dictionary<string, object>, numbers as
+// long or double.
 using System.Collections.Generic;
 using System.Text.Json;
 
@@ -32,13 +32,6 @@ namespace MiniJSON
                         dict[property.Name] = ToObject(property.Value);
                     }
                     return dict;
-                case JsonValueKind.Array:
-                    List<object> list = new List<object>();
-                    foreach (JsonElement item in element.EnumerateArray())
-                    {
-                        list.Add(ToObject(item));
-                    }
-                    return list;
                 case JsonValueKind.String:
                     return element.GetString();
                 case JsonValueKind.Number:

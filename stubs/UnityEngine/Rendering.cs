@@ -25,7 +25,6 @@ namespace UnityEngine
 
         // The engine's origin is the bottom-left pixel.
         public Color GetPixel(int x, int y) => pixels[Mathf.Clamp(y, 0, height - 1) * width + Mathf.Clamp(x, 0, width - 1)];
-        public void SetPixel(int x, int y, Color color) { pixels[y * width + x] = color; }
 
         public bool LoadImage(byte[] data)
         {
@@ -86,8 +85,7 @@ namespace UnityEngine
 
     public class ParticleSystem : Component
     {
-        public bool isPlaying { get; private set; }
-        public void Play() { isPlaying = true; }
+        public void Play() { }
     }
 
     public class Gradient { }
