@@ -129,7 +129,7 @@ public class SurvivalTests
         string s = g.Do(Aim(0, 3), "release", "wait 1");
         Assert.Contains("text: yourValue = 60", s);
         Assert.Contains("text: BestScoreValue = 60", s);
-        Assert.Contains("ad: interstitial", s);
+        Assert.Contains("ad: request interstitial interstitial-android", s);
         Assert.Equal(60, Prefs.Instance.BestScore);
         s = g.Do("tap Retry");
         Assert.Contains("text: Value = 0", s);
@@ -183,10 +183,12 @@ public class SurvivalTests
         var g = Round("r...rr...", ".....g...");
         string[] board = Rows(g.Do(Aim(0, 3), "release", "wait 3"));
         Assert.Contains("scene: MainMenu", g.Do("tap Pause", "wait 0.5", "tap Home"));
-        g = new Game(g.Dir);
-        string s = g.Do("tap Play", "tap Survival");
+        // In the same run: only Survival shows the prompt, which reads the save first.
+        Assert.DoesNotContain("button: OK", g.Do("tap Play"));
+        string s = g.Do("tap Survival");
         Assert.Contains("scene: MainMenu", s);
         Assert.Contains("button: OK", s);
+        Assert.Contains("button: NO", s);
         s = g.Do("tap OK");
         Assert.Contains("scene: SurvivalGame", s);
         Assert.Contains("text: Value = 70", s);
