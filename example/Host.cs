@@ -21,7 +21,7 @@ public static class Host
         Scenes.Register();
         EngineHost.Start(LevelLoader.MainMenuScene);
         urlsShown = 0;
-        adsShown = InterstitialAd.Shown.Count;
+        adsShown = InterstitialAd.Requests.Count;
         EngineHost.Frame();
     }
 
@@ -99,9 +99,9 @@ public static class Host
         }
         foreach (string label in EngineHost.Labels) s.Append("label: " + label + "\n");
         foreach (string url in EngineHost.OpenedUrls.Skip(urlsShown)) s.Append("url: " + url + "\n");
-        foreach (string ad in InterstitialAd.Shown.Skip(adsShown)) s.Append("ad: interstitial " + ad + "\n");
+        foreach (string ad in InterstitialAd.Requests.Skip(adsShown)) s.Append("ad: request interstitial " + ad + "\n");
         urlsShown = EngineHost.OpenedUrls.Count;
-        adsShown = InterstitialAd.Shown.Count;
+        adsShown = InterstitialAd.Requests.Count;
         return s.Append(Board()).ToString();
     }
 

@@ -33,6 +33,8 @@ public class MenuTests
     {
         var g = new Game();
         Assert.Equal("{\"best_score\":0,\"current_score\":0,\"flag\":\"N\",\"opened_level\":1,\"bubble_type\":\"\"}", Cookie(g.Dir));
+        // AdsManager asks for an interstitial as it starts.
+        Assert.Contains("ad: request interstitial interstitial-android", g.Do("screen"));
         string screen = g.Do("tap Play", "tap Puzzle", "tap Back");
 
         Assert.Contains("scene: MainMenu", screen);
@@ -152,13 +154,13 @@ public class MenuTests
             Assert.Equal(new[] { "Effects button" }, PlayedBy(g, "tap " + button));
 
         g.Do("tap Close", "wait 0.3", "tap Play", "tap Puzzle");
-        int ads = GoogleMobileAds.Api.InterstitialAd.Shown.Count;
+        int ads = GoogleMobileAds.Api.InterstitialAd.Requests.Count;
         Assert.Equal(new[] { "Effects button" }, PlayedBy(g, "tap UnlockLevels"));
         string screen = g.Do("screen");
         Assert.Contains("scene: LevelSelection", screen);
         Assert.Contains("button: LevelItem (2) [locked]", screen);
         Assert.Empty(EngineHost.OpenedUrls);
-        Assert.Equal(ads, GoogleMobileAds.Api.InterstitialAd.Shown.Count);
+        Assert.Equal(ads, GoogleMobileAds.Api.InterstitialAd.Requests.Count);
     }
 
     // Job 8.

@@ -140,7 +140,7 @@ public class PuzzleTests
         }
         // One pop, then misses: moves 5 and 10 shift; the second shift puts a bubble in the last row.
         Assert.Equal("0000111112", tops);
-        Assert.Contains("ad: interstitial", s);
+        Assert.Contains("ad: request interstitial interstitial-android", s);
         Assert.Contains("button: Back", s);
 
         UnityEngine.Random.InitState(1);
@@ -157,7 +157,7 @@ public class PuzzleTests
         Game g = Level(1);
         string s = Shoot(g, Up);
         Assert.Contains("button: Next", s);
-        Assert.Contains("ad: interstitial", s);
+        Assert.Contains("ad: request interstitial interstitial-android", s);
         s = g.Do("tap Next");
         Assert.Contains("text: level = 2", s);
         Assert.Equal(" r r r g g g r r r", Row(s, 1));
