@@ -94,12 +94,6 @@ namespace UnityEngine
             mb.Call("OnDisable");
         }
 
-        internal static void EnabledChanged(MonoBehaviour mb, bool value)
-        {
-            if (value) Wake(mb);
-            else Disable(mb);
-        }
-
         internal static IEnumerable<Transform> Subtree(Transform t) =>
             new[] { t }.Concat(t.children.ToList().SelectMany(Subtree));
 

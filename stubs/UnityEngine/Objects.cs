@@ -21,7 +21,6 @@ namespace UnityEngine
             return an || bn ? an && bn : ReferenceEquals(a, b);
         }
         public static bool operator !=(Object a, Object b) => !(a == b);
-        public static implicit operator bool(Object o) => o != null;
         public override bool Equals(object o) => o is Object other ? this == other : o == null && destroyed;
         public override int GetHashCode() => order;
 
@@ -67,8 +66,6 @@ namespace UnityEngine
         internal GameObject() { }
 
         public Transform transform => (Transform)components[0];
-        public GameObject gameObject => this;
-        public bool activeSelf => activeSelfField;
         public bool activeInHierarchy => activeSelfField && !destroyed && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
         internal bool IsAsset => asset || (transform.parent != null && transform.parent.gameObject.IsAsset);
 
@@ -118,7 +115,7 @@ namespace UnityEngine
         public GameObject gameObject { get => go; internal set { go = value; } }
         public Transform transform => gameObject.transform;
         public string tag => gameObject.tag;
-        public new string name { get => gameObject.name; set => gameObject.name = value; }
+        public new string name => gameObject.name;
         public T GetComponent<T>() => gameObject.GetComponent<T>();
     }
 
@@ -159,22 +156,13 @@ namespace UnityEngine
     public class RectTransform : Transform
     {
         public Vector2 anchoredPosition { get => localPosition; set => localPosition = new Vector3(value.x, value.y, local.z); }
-        public Vector3 anchoredPosition3D { get => localPosition; set => localPosition = value; }
+        public Vector3 anchoredPosition3D { set => localPosition = value; }
     }
 
     public class Behaviour : Component
     {
         internal bool enabledField = true;
-        public bool enabled
-        {
-            get => enabledField;
-            set
-            {
-                if (value == enabledField) return;
-                enabledField = value;
-                if (this is MonoBehaviour mb && gameObject.activeInHierarchy) Engine.EnabledChanged(mb, value);
-            }
-        }
+        public bool enabled => enabledField;
         internal bool isActiveAndEnabled => enabledField && !destroyed && gameObject.activeInHierarchy;
     }
 

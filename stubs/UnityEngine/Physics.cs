@@ -8,8 +8,7 @@ namespace UnityEngine
 {
     public class Collider2D : Behaviour
     {
-        public Vector2 offset;
-        internal Vector2 Center => (Vector2)transform.position + new Vector2(offset.x * transform.lossyScale.x, offset.y * transform.lossyScale.y);
+        internal Vector2 Center => transform.position;
     }
 
     public class BoxCollider2D : Collider2D
@@ -24,7 +23,7 @@ namespace UnityEngine
 
     public struct RaycastHit2D
     {
-        public Vector2 centroid, point, normal;
+        public Vector2 centroid, normal;
         public float distance;
         public Collider2D collider;
         public static implicit operator bool(RaycastHit2D hit) => hit.collider != null;
@@ -49,7 +48,7 @@ namespace UnityEngine
                 if (Cast(origin - c.Center, d, half, r, out float t, out Vector2 n) && t <= best.distance)
                 {
                     Vector2 at = origin + d * t;
-                    best = new RaycastHit2D { centroid = at, normal = n, distance = t, collider = c, point = at - n * radius };
+                    best = new RaycastHit2D { centroid = at, normal = n, distance = t, collider = c };
                 }
             }
             return best;

@@ -46,11 +46,10 @@ namespace UnityEngine
     public class Sprite : Object
     {
         public Rect rect { get; private set; }
-        public Texture2D texture { get; private set; }
         public float pixelsPerUnit { get; private set; }
 
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit = 100f) =>
-            new Sprite { texture = texture, rect = rect, pixelsPerUnit = pixelsPerUnit, name = texture.name };
+            new Sprite { rect = rect, pixelsPerUnit = pixelsPerUnit, name = texture.name };
     }
 
     public class Material : Object
@@ -61,7 +60,7 @@ namespace UnityEngine
     public class Renderer : Component
     {
         public Material material = new Material();
-        public virtual Bounds bounds => new Bounds(transform.position, Vector3.zero);
+        public virtual Bounds bounds => new Bounds(Vector3.zero);
     }
 
     public class SpriteRenderer : Renderer
@@ -77,7 +76,7 @@ namespace UnityEngine
             {
                 if (sprite == null) return base.bounds;
                 Vector3 s = transform.lossyScale;
-                return new Bounds(transform.position, new Vector3(sprite.rect.width / sprite.pixelsPerUnit * Mathf.Abs(s.x),
+                return new Bounds(new Vector3(sprite.rect.width / sprite.pixelsPerUnit * Mathf.Abs(s.x),
                     sprite.rect.height / sprite.pixelsPerUnit * Mathf.Abs(s.y), 0f));
             }
         }
