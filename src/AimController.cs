@@ -71,8 +71,9 @@ public class AimController : MonoBehaviour
 
             if (aimHit)
             {
-                // The centroid is where the cast circle's centre rests at contact, so the next
-                // cast starts from there.
+                // The centroid is where the cast circle's centre rests at contact; the next cast
+                // starts a little along the bounce from there, so it does not meet the same wall
+                // again.
                 Vector2 aimHitCenter = aimHit.centroid;
 
                 aimPoints.Add(aimHitCenter);
@@ -87,8 +88,8 @@ public class AimController : MonoBehaviour
                     break;
                 }
 
-                rayOrigin = aimHitCenter;
                 rayDirection = Vector2.Reflect(rayDirection, aimHit.normal);
+                rayOrigin = aimHitCenter + rayDirection * 0.05f;
             }
             else
             {

@@ -106,10 +106,11 @@ public class SAimController : MonoBehaviour
 
                 // Bounce shooting line off the walls in the gamemode for left and right edges of the screen
 
-                rayOrigin = impactPoint;
-
                 // Reflect in another direction
                 rayDirection = Vector2.Reflect(rayDirection, aimHit.normal);
+
+                // The next cast starts a little along the bounce, so it does not meet the same wall again.
+                rayOrigin = impactPoint + rayDirection * 0.05f;
             }
 
             // We didn't achieve any cast impact
