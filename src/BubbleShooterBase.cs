@@ -553,6 +553,8 @@ public class BubbleShooterBase : MonoBehaviour
             emptySpotFound = true;
         }
 
+        TotalMovesCount++;
+
         if (emptySpotFound)
         {
             // We hit an existing valided empty spot, snap to that spot.
@@ -561,8 +563,6 @@ public class BubbleShooterBase : MonoBehaviour
             // flying object can be reused for the next shot.
             SetBubbleType(playerBubble, -1);
             playerBubble.transform.position = playerBubbleSpawnPoint.position;
-
-            TotalMovesCount++;
 
             // Check Game Over
             if (CheckForGameOver())

@@ -588,6 +588,8 @@ public class SBubbleShooterBase : MonoBehaviour
             validPosition = true;
         }
 
+        TotalMovesCount++;
+
         if (validPosition)
         {
             // Update the grid
@@ -597,8 +599,6 @@ public class SBubbleShooterBase : MonoBehaviour
             SetBubbleType(playerBubble, -1);
 
             playerBubble.transform.position = playerBubbleSpawnPoint.position;
-
-            TotalMovesCount++;
 
             // The game-over check runs before matching. A bubble placed on the last row ends the
             // game even if it would complete a group.
