@@ -86,7 +86,7 @@ public class GameData : MonoBehaviour
 		{
 			BinaryFormatter bf = new BinaryFormatter ();
 			bf.Binder = new StringOnlyBinder ();
-			FileStream file = File.Open (Application.persistentDataPath + "/cookie.dat",FileMode.OpenOrCreate);
+			using FileStream file = File.Open (Application.persistentDataPath + "/cookie.dat",FileMode.OpenOrCreate);
 			string data = (string)bf.Deserialize (file);
 			file.Close ();
 
@@ -111,7 +111,7 @@ public class GameData : MonoBehaviour
 		{
 			BinaryFormatter bf = new BinaryFormatter ();
 			bf.Binder = new StringOnlyBinder ();
-			FileStream file = File.Open (Application.persistentDataPath + "/cookie.dat",FileMode.OpenOrCreate);
+			using FileStream file = File.Open (Application.persistentDataPath + "/cookie.dat",FileMode.OpenOrCreate);
 			string data = (string)bf.Deserialize (file);
 			file.Close ();
 
