@@ -44,9 +44,12 @@ public class UIScrollContent : MonoBehaviour {
 		
 	}
 	/// <summary>
-	/// Jumps straight to a page without rescaling any images.
+	/// Jumps straight to a page: the current page's image shrinks and the new page's grows.
 	/// </summary>
 	public void ButtonClick(int value){
+		float Count=gameObject.GetComponent<RectTransform>().transform.localPosition.y/510.0f;
 		gameObject.GetComponent<RectTransform>().transform.localPosition=new Vector3(0,value*510,0);
+		GameObject.Find("Image ("+Count+")").GetComponent<RectTransform>().localScale=new Vector3(0.5f,0.5f,0.5f);
+		GameObject.Find("Image ("+value+")").GetComponent<RectTransform>().localScale=new Vector3(0.8f,0.8f,0.8f);
 	}
 }
