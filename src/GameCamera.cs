@@ -20,7 +20,7 @@ public class GameCamera : MonoBehaviour
         float camOrthoSize = GetComponent<Camera>().orthographicSize;
 
         // Aspect ratio
-        float aspectRatio = ((float)Screen.width) / ((float)Screen.height);
+        float aspectRatio = (float)Screen.width / Screen.height;
 
         // Camera visible width
         float camVisibleWidth = camOrthoSize * 2f * aspectRatio;

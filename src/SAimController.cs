@@ -82,7 +82,7 @@ public class SAimController : MonoBehaviour
             // Stop the aim line if aim hit the object / hit the top boundary / hit the bubble
             // Bounce off the left/right walls in game mode
 
-            if (aimHit == true)
+            if (aimHit)
             {
                 // Calculate the impact point position
                 Vector2 impactPoint = aimHit.centroid;

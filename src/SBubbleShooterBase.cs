@@ -299,7 +299,7 @@ public class SBubbleShooterBase : MonoBehaviour
         }
         // Adds the carried-over current score to the backing field directly, so the Score setter's
         // UI update does not run here.
-        score += int.Parse(GameData.instance.currentScore.ToString());
+        score += GameData.instance.currentScore;
     }
     // Tells the controller to fire the player bubble
     public void ShootBubble()
@@ -924,13 +924,13 @@ public class SBubbleShooterBase : MonoBehaviour
         // add score animation
         int scores = scorePerBubbleBurst * count + scorePerBubbleDrop * bubblesToDrop;
         tempAddScoreText = Instantiate(addScoreText);
-        tempAddScoreText.GetComponent<Transform>().SetParent(GameObject.Find("GameUI").GetComponent<Transform>(), true);
+        tempAddScoreText.transform.SetParent(GameObject.Find("GameUI").transform, true);
         tempAddScoreText.text = "+" + scores;
         Vector3 pos = cluster[0].transform.position;
         // Multiplying by 90 converts world units to the UI's anchored units for the floating score
         // text.
-        tempAddScoreText.GetComponent<RectTransform>().anchoredPosition3D = new Vector3(pos.x*90, pos.y *90, 0);
-        tempAddScoreText.GetComponent<RectTransform>().transform.localScale = new Vector3(1, 1, 1);
+        tempAddScoreText.rectTransform.anchoredPosition3D = new Vector3(pos.x*90, pos.y *90, 0);
+        tempAddScoreText.transform.localScale = new Vector3(1, 1, 1);
         tempAddScoreText.rectTransform.DOAnchorPosY(pos.y*90 + 30, 1f);        
 
         // wait until all the bubbles are dropped

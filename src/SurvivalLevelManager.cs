@@ -170,7 +170,7 @@ public class SurvivalLevelManager : MonoBehaviour
             for (int j = 0; j < bubbleShooterBase.numberOfColumns; ++j)
             {
 
-                colors.Add(System.Int32.Parse(bubbleTypes[n]));
+                colors.Add(int.Parse(bubbleTypes[n]));
                 ++n;
             }
 

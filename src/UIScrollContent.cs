@@ -5,7 +5,7 @@ public class UIScrollContent : MonoBehaviour {
 	Vector2 touchsecond=Vector2.zero;
 	// Use this for initialization
 	void Start () {
-		gameObject.GetComponent<RectTransform>().transform.localPosition=new Vector3(0,0,0);
+		transform.localPosition=new Vector3(0,0,0);
 		// The first image starts enlarged at 0.8. Images not on the current page are shrunk to
 		// 0.5.
 		GameObject.Find("Image (0)").GetComponent<RectTransform>().localScale=new Vector3(0.8f,0.8f,0.8f);
@@ -19,21 +19,21 @@ public class UIScrollContent : MonoBehaviour {
 		}
 		if(Event.current.type==EventType.MouseUp){
 			touchsecond=Event.current.mousePosition;
-			float pos_y=gameObject.GetComponent<RectTransform>().transform.localPosition.y;
+			float pos_y=transform.localPosition.y;
 			// Each page is 510 units along y. At y = 1020, Count is 2: "Image (2)" shrinks and a
 			// neighbour grows.
-			float Count=(float)pos_y/510.0f;
+			float Count=pos_y/510.0f;
 			if(touchsecond.x < touchfirst.x){
 				// Moving forward stops at y = 5100, which is page 10.
 				if(pos_y<5100){
-					gameObject.GetComponent<RectTransform>().transform.localPosition=new Vector3(0,pos_y+510,0);
+					transform.localPosition=new Vector3(0,pos_y+510,0);
 					GameObject.Find("Image ("+Count+")").GetComponent<RectTransform>().localScale=new Vector3(0.5f,0.5f,0.5f);
 					GameObject.Find("Image ("+(Count+1)+")").GetComponent<RectTransform>().localScale=new Vector3(0.8f,0.8f,0.8f);
 				}
 			}       
 			if(touchsecond.x >touchfirst.x ){
 				if(pos_y>0){
-					gameObject.GetComponent<RectTransform>().transform.localPosition=new Vector3(0,pos_y-510,0);
+					transform.localPosition=new Vector3(0,pos_y-510,0);
 					GameObject.Find("Image ("+Count+")").GetComponent<RectTransform>().localScale=new Vector3(0.5f,0.5f,0.5f);
 					GameObject.Find("Image ("+(Count-1)+")").GetComponent<RectTransform>().localScale=new Vector3(0.8f,0.8f,0.8f);
 				}
@@ -47,8 +47,8 @@ public class UIScrollContent : MonoBehaviour {
 	/// Jumps straight to a page: the current page's image shrinks and the new page's grows.
 	/// </summary>
 	public void ButtonClick(int value){
-		float Count=gameObject.GetComponent<RectTransform>().transform.localPosition.y/510.0f;
-		gameObject.GetComponent<RectTransform>().transform.localPosition=new Vector3(0,value*510,0);
+		float Count=transform.localPosition.y/510.0f;
+		transform.localPosition=new Vector3(0,value*510,0);
 		GameObject.Find("Image ("+Count+")").GetComponent<RectTransform>().localScale=new Vector3(0.5f,0.5f,0.5f);
 		GameObject.Find("Image ("+value+")").GetComponent<RectTransform>().localScale=new Vector3(0.8f,0.8f,0.8f);
 	}
