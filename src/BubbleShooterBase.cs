@@ -1151,14 +1151,7 @@ public class BubbleShooterBase : MonoBehaviour
     /// <param name="until">Callback for determining when the shaking should stop.</param>
     public void ShakeBubblesUntil(Func<bool> until)
     {
-        // This also covers any bubbles under bubblesHolder.
-        Vector3 originalPosition = bubblesHolder.transform.position;
-        Func<bool> wrapper = () =>
-        {
-            bool res = until();
-            return res;
-        };
-        objectShaker.Shake(bubblesHolder.transform, wrapper, 0.03f, 2, null);
+        objectShaker.Shake(bubblesHolder.transform, until, 0.03f, 2, null);
     }
 
     /// <summary>

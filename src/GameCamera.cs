@@ -13,9 +13,6 @@ public class GameCamera : MonoBehaviour
     /// </summary>
     void Start()
     {
-        // Screen resolution height (in pixels)
-        float scrHeight = Screen.height;
-
         // Camera orhtographic size (in units)
         float camOrthoSize = GetComponent<Camera>().orthographicSize;
 

@@ -68,8 +68,7 @@ public class GameData : MonoBehaviour
 
 		// LoadGameData returns null only when there is no file. In that case a default file is
 		// written from the "in" fields.
-		var get = LoadGameData ();
-		if (get == null) {
+		if (LoadGameData () == null) {
 
 			SaveGameData (PrepareGameData ());
 

@@ -56,16 +56,13 @@ public class LevelSelectionUI : MonoBehaviour
                 int levelNumber = i;
 
                 Sprite bg = lockedLvlBG;
-				string txt = string.Empty;
 
 				if (LevelLoader.Instance.IsLevelUnlocked(levelNumber)) 
 				{
 					bg = unlockedLvlBG;
 				}
 
-                txt = levelNumber.ToString();
-
-                lvlItem.Init (txt, bg, () => OnLevelClicked (levelNumber));
+                lvlItem.Init (levelNumber.ToString(), bg, () => OnLevelClicked (levelNumber));
 			}
 		}
 	}

@@ -122,17 +122,13 @@ public class PauseUI : MonoBehaviour
     public void HomeBtn_OnClick()
     {
 
-        int Score;
-        
 		// The text of the object named "Value" must parse as an integer, or int.Parse throws.
-		Score = int.Parse(GameObject.Find ("Value").GetComponent<Text>().text);
+		int score = int.Parse(GameObject.Find ("Value").GetComponent<Text>().text);
 
         // Only a positive score saves the round. A zero score leaves the saved data untouched.
-        if(Score > 0)
+        if(score > 0)
         {
             Transform g_BubbleParent = GameObject.Find("BubblesHolder").transform;
-
-			string buildString;
 
             System.Text.StringBuilder m_sbuilder = new System.Text.StringBuilder();
 
@@ -142,12 +138,10 @@ public class PauseUI : MonoBehaviour
                 m_sbuilder.Append (t.GetComponent<Bubble> ().BubbleType +",");
             }
 
-			buildString = m_sbuilder.ToString ();
-
             GameData.instance.bestScoreIn = GameData.instance.bestScore;
-            GameData.instance.currentScoreIn = Score;
+            GameData.instance.currentScoreIn = score;
             GameData.instance.openedLevelIn = GameData.instance.openedLevel;
-			GameData.instance.bubbleTypeIn = buildString;
+			GameData.instance.bubbleTypeIn = m_sbuilder.ToString ();
             GameData.instance.SaveScore();
         }
         

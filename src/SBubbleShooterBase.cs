@@ -1266,14 +1266,7 @@ public class SBubbleShooterBase : MonoBehaviour
     // Shake the bubbles
     public void ShakeBubblesUntil(Func<bool> until)
     {
-        Vector3 originalPosition = bubblesHolder.transform.position;
-
-        Func<bool> shakeUntil = () =>
-        {
-            return until();
-        };
-
-        objectShaker.Shake(bubblesHolder.transform, shakeUntil, 0.03f, 2, null);
+        objectShaker.Shake(bubblesHolder.transform, until, 0.03f, 2, null);
     }
 
     // Changes the type of a bubble
