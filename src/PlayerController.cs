@@ -9,10 +9,7 @@ public class PlayerController : MonoBehaviour
     // Max rotation the player is capable of aiming before shooting
     public float maxPlayerRotation;
 
-    /// <summary>
-    /// Typed as AimController while the aim script shown is SAimController; the calls below go by
-    /// the members the Inspector reference exposes.
-    /// </summary>
+    // Shows the star and the arrow while the player aims
     public AimController aimController;
 
     // Settings for animations
