@@ -1355,16 +1355,16 @@ public class BubbleShooterBase : MonoBehaviour
     private IEnumerator StartAExchange()
     {
         AudioManager.Instance.PlayBtnSound();
-        Sprite oldsprite = playerBubble.GetComponent<SpriteRenderer>().sprite;
-        int Oldtype = playerBubble.BubbleType;
+        Sprite oldSprite = playerBubble.GetComponent<SpriteRenderer>().sprite;
+        int oldType = playerBubble.BubbleType;
 
         playerBubble.GetComponent<SpriteRenderer>().sprite = nextBubble.gameObject.GetComponent<SpriteRenderer>().sprite;
-        nextBubble.gameObject.GetComponent<SpriteRenderer>().sprite = oldsprite;
+        nextBubble.gameObject.GetComponent<SpriteRenderer>().sprite = oldSprite;
         // This sets the sprite again from the type, which overrides the manual sprite swap when
         // the type is in range.
         SetBubbleType(playerBubble, nextBubble.BubbleType);
 
-        SetBubbleType(nextBubble, Oldtype);
+        SetBubbleType(nextBubble, oldType);
         yield return new WaitForSeconds(0.5f);
     }
 }

@@ -128,20 +128,20 @@ public class PauseUI : MonoBehaviour
         // Only a positive score saves the round. A zero score leaves the saved data untouched.
         if(score > 0)
         {
-            Transform g_BubbleParent = GameObject.Find("BubblesHolder").transform;
+            Transform bubblesHolder = GameObject.Find("BubblesHolder").transform;
 
-            System.Text.StringBuilder m_sbuilder = new System.Text.StringBuilder();
+            System.Text.StringBuilder bubbleTypes = new System.Text.StringBuilder();
 
             // Direct children of "BubblesHolder" are recorded in child order, each followed by a
             // comma. Types 2, 5, 1 give "2,5,1,".
-            foreach (Transform t in g_BubbleParent) {
-                m_sbuilder.Append (t.GetComponent<Bubble> ().BubbleType +",");
+            foreach (Transform t in bubblesHolder) {
+                bubbleTypes.Append (t.GetComponent<Bubble> ().BubbleType +",");
             }
 
             GameData.instance.bestScoreIn = GameData.instance.bestScore;
             GameData.instance.currentScoreIn = score;
             GameData.instance.openedLevelIn = GameData.instance.openedLevel;
-			GameData.instance.bubbleTypeIn = m_sbuilder.ToString ();
+			GameData.instance.bubbleTypeIn = bubbleTypes.ToString ();
             GameData.instance.SaveScore();
         }
         

@@ -697,8 +697,8 @@ public class SBubbleShooterBase : MonoBehaviour
 
         Bubble startBubble = bubbles[i][j];
         
-        List<Bubble> list = new List<Bubble>();
-        list.Add(startBubble);
+        List<Bubble> nodesToCheck = new List<Bubble>();
+        nodesToCheck.Add(startBubble);
 
         // The processed mark is set when a bubble is pushed, not when it is popped. This keeps a
         // bubble from being queued twice through two neighbors.
@@ -706,10 +706,10 @@ public class SBubbleShooterBase : MonoBehaviour
 
         // data structure, Last In First Out LIFO, OpenClosedList
         List<Bubble> cluster = new List<Bubble>();
-        while (list.Count > 0)
+        while (nodesToCheck.Count > 0)
         {
-            Bubble checkBubble = list[list.Count - 1];
-            list.RemoveAt(list.Count - 1);
+            Bubble checkBubble = nodesToCheck[nodesToCheck.Count - 1];
+            nodesToCheck.RemoveAt(nodesToCheck.Count - 1);
 
             // Empty cells get marked processed but are never added to the cluster. A cluster
             // therefore contains only real bubbles, and empty cells do not link groups.
@@ -732,7 +732,7 @@ public class SBubbleShooterBase : MonoBehaviour
                 {
                     if (neighbors[n].IsProcessed == false)
                     {
-                        list.Add(neighbors[n]);
+                        nodesToCheck.Add(neighbors[n]);
                         neighbors[n].IsProcessed = true;
                     }
                 }
@@ -1106,7 +1106,7 @@ public class SBubbleShooterBase : MonoBehaviour
     // Returns a list with the existing bubble colors
     private List<int> GetRemainingColors()
     {
-        List<int> list = new List<int>();
+        List<int> remainingColors = new List<int>();
 
         for (int i = 0; i < numberOfRows; i++)
         {
@@ -1114,20 +1114,20 @@ public class SBubbleShooterBase : MonoBehaviour
             {
                 int bubbleType = bubbles[i][j].BubbleType;
 
-                if (bubbleType >= 0 && list.Contains(bubbleType) == false)
+                if (bubbleType >= 0 && remainingColors.Contains(bubbleType) == false)
                 {
-                    list.Add(bubbleType);
+                    remainingColors.Add(bubbleType);
 
                     // Stops scanning early once every sprite type has been found.
-                    if (list.Count == bubbleSprites.Count)
+                    if (remainingColors.Count == bubbleSprites.Count)
                     {
-                        return list;
+                        return remainingColors;
                     }
                 }
             }
         }
 
-        return list;
+        return remainingColors;
     }
 
     // Setup the next bubbles to be shot

@@ -20,22 +20,22 @@ public class UIScrollContent : MonoBehaviour {
 		if(Event.current.type==EventType.MouseUp){
 			touchsecond=Event.current.mousePosition;
 			float pos_y=transform.localPosition.y;
-			// Each page is 510 units along y. At y = 1020, Count is 2: "Image (2)" shrinks and a
+			// Each page is 510 units along y. At y = 1020, page is 2: "Image (2)" shrinks and a
 			// neighbour grows.
-			float Count=pos_y/510.0f;
+			float page=pos_y/510.0f;
 			if(touchsecond.x < touchfirst.x){
 				// Moving forward stops at y = 5100, which is page 10.
 				if(pos_y<5100){
 					transform.localPosition=new Vector3(0,pos_y+510,0);
-					GameObject.Find("Image ("+Count+")").GetComponent<RectTransform>().localScale=new Vector3(0.5f,0.5f,0.5f);
-					GameObject.Find("Image ("+(Count+1)+")").GetComponent<RectTransform>().localScale=new Vector3(0.8f,0.8f,0.8f);
+					GameObject.Find("Image ("+page+")").GetComponent<RectTransform>().localScale=new Vector3(0.5f,0.5f,0.5f);
+					GameObject.Find("Image ("+(page+1)+")").GetComponent<RectTransform>().localScale=new Vector3(0.8f,0.8f,0.8f);
 				}
 			}       
 			if(touchsecond.x >touchfirst.x ){
 				if(pos_y>0){
 					transform.localPosition=new Vector3(0,pos_y-510,0);
-					GameObject.Find("Image ("+Count+")").GetComponent<RectTransform>().localScale=new Vector3(0.5f,0.5f,0.5f);
-					GameObject.Find("Image ("+(Count-1)+")").GetComponent<RectTransform>().localScale=new Vector3(0.8f,0.8f,0.8f);
+					GameObject.Find("Image ("+page+")").GetComponent<RectTransform>().localScale=new Vector3(0.5f,0.5f,0.5f);
+					GameObject.Find("Image ("+(page-1)+")").GetComponent<RectTransform>().localScale=new Vector3(0.8f,0.8f,0.8f);
 				}
 			}
 			
@@ -47,9 +47,9 @@ public class UIScrollContent : MonoBehaviour {
 	/// Jumps straight to a page: the current page's image shrinks and the new page's grows.
 	/// </summary>
 	public void ButtonClick(int value){
-		float Count=transform.localPosition.y/510.0f;
+		float page=transform.localPosition.y/510.0f;
 		transform.localPosition=new Vector3(0,value*510,0);
-		GameObject.Find("Image ("+Count+")").GetComponent<RectTransform>().localScale=new Vector3(0.5f,0.5f,0.5f);
+		GameObject.Find("Image ("+page+")").GetComponent<RectTransform>().localScale=new Vector3(0.5f,0.5f,0.5f);
 		GameObject.Find("Image ("+value+")").GetComponent<RectTransform>().localScale=new Vector3(0.8f,0.8f,0.8f);
 	}
 }
