@@ -9,7 +9,7 @@ using Xunit;
 
 #pragma warning disable SYSLIB0011 // GameData's save file is written with BinaryFormatter.
 
-/// <summary>The start and the menus (issue 3, jobs 1 to 8).</summary>
+/// <summary>The start and the menus.</summary>
 public class MenuTests
 {
     static int Count(Type type) => EngineHost.Objects.Count(o => o.GetComponent(type) != null);
@@ -27,7 +27,6 @@ public class MenuTests
         return EngineHost.Played.Skip(n).ToArray();
     }
 
-    // Job 1.
     [Fact]
     public void StartMakesEachManagerOnceWritesTheDefaultSaveAndPlaysMenuMusic()
     {
@@ -47,7 +46,6 @@ public class MenuTests
         Assert.Single(EngineHost.Played, "Music menu");
     }
 
-    // Job 2.
     [Fact]
     public void PlayShowsTheModePanelCloseHidesItWhenTheClipEndsPuzzleOpensTheLevelList()
     {
@@ -63,7 +61,6 @@ public class MenuTests
         Assert.Contains("scene: LevelSelection", g.Do("tap Play", "tap Puzzle"));
     }
 
-    // Job 3.
     [Fact]
     public void SoundAndMusicFlipTheirSettingIconAndAudioAndHoldAfterARestart()
     {
@@ -92,7 +89,6 @@ public class MenuTests
         Assert.DoesNotContain("button: Music", g.Do("wait 0.3"));
     }
 
-    // Job 4.
     [Fact]
     public void ShareHandsTheOsTheMessageAndRateUsOpensTheStorePage()
     {
@@ -108,7 +104,6 @@ public class MenuTests
         Assert.Equal(4, EngineHost.OpenedUrls.Count);
     }
 
-    // Job 5.
     [Fact]
     public void CarouselSwipesOnePageRescalesStopsAtBothEndsAndJumpsOnButtonClick()
     {
@@ -134,7 +129,6 @@ public class MenuTests
         Assert.Contains("image: Image (10) x0.5", screen);
     }
 
-    // Job 6.
     [Fact]
     public void FpsLabelShowsTheSmoothedFrameTimeAndRateInTheGame()
     {
@@ -144,7 +138,6 @@ public class MenuTests
         Assert.Contains("label: 16.7 ms (60 fps)", screen);
     }
 
-    // Job 7.
     [Fact]
     public void RemoveAdsRestoreAndUnlockLevelsOnlyPlayTheButtonSound()
     {
@@ -163,7 +156,6 @@ public class MenuTests
         Assert.Equal(ads, GoogleMobileAds.Api.InterstitialAd.Requests.Count);
     }
 
-    // Job 8.
     [Fact]
     public void GameDataReadsBackItsSaveGivesZeroWithoutOneAndRefusesAFileThatIsNoString()
     {

@@ -5,7 +5,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Puzzle mode (issue 4): the level list, the levels, aiming and shooting, pops and drops, shifts
+/// Puzzle mode: the level list, the levels, aiming and shooting, pops and drops, shifts
 /// and game over, winning, pause, the swap, the camera, the aim path and the shooter base's calls,
 /// played through the example's scenes.
 /// </summary>

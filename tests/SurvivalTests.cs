@@ -6,7 +6,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Survival mode (issue 5), played through the example's survival scene. The grid is 14 rows of 9
+/// Survival mode, played through the example's survival scene. The grid is 14 rows of 9
 /// bubbles 0.64 wide, row 0 at y 5; board line k + 1 of the screen shows bubble row k.
 /// </summary>
 public class SurvivalTests
